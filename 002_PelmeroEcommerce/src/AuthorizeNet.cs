@@ -752,6 +752,14 @@ namespace Pelmero.Ecommerce {
 				if(this.HeaderHtml != "")
 					url.Append("&x_Header_HTML_Payment_Form=" + this.HeaderHtml);
 				url.Append("&x_Footer_HTML_Payment_Form=" + this.FooterHtml);
+				if(this.HeaderHtmlReceipt != "")
+					url.Append("&x_Header_HTML_Receipt=" + this.HeaderHtmlReceipt);
+				if(this.FooterHtmlReceipt != "")
+					url.Append("&x_Footer_HTML_Receipt=" + this.FooterHtmlReceipt);
+				if(this.LogoUrl != "")
+					url.Append("&x_Logo_URL=" + this.LogoUrl);
+				if(this.BackgroundUrl != "")
+					url.Append("&x_Background_URL=" + this.BackgroundUrl);
 				url.Append("&x_Login=" + this._login);
 				url.Append("&x_Amount=" + this._amount);
 				url.Append("&x_Cust_ID=" + this._customerID);
@@ -779,6 +787,10 @@ namespace Pelmero.Ecommerce {
 					string strColor = "#" + ColorBackground.R.ToString("X2") + ColorBackground.G.ToString("X2") + ColorBackground.B.ToString("X2");
 					url.Append("&x_Color_Background=" + strColor);
 				}
+				if (ColorLink != Color.Empty)
+					url.Append("&x_Color_Link=#" + ColorLink.R.ToString("X2") + ColorLink.G.ToString("X2") + ColorLink.B.ToString("X2"));
+				if (ColorText != Color.Empty)
+					url.Append("&x_Color_Text=#" + ColorText.R.ToString("X2") + ColorText.G.ToString("X2") + ColorText.B.ToString("X2"));
 				if (this._currencyCode != null && this._currencyCode != "")
 					url.Append("&x_Currency_Code=" + this._currencyCode);
 
