@@ -11,6 +11,19 @@ namespace Pelmero.Ecommerce.Example {
 					AuthorizeNet authorizeNet = new AuthorizeNet(AuthorizeNet.GatewayTypes.SIM);
 					SetProperties(authorizeNet, args);
 					Console.WriteLine(authorizeNet.BuildSIMUrl());
+				} else if(args.Length > 0 && args[0] == "aim") {
+					AuthorizeNet authorizeNet = new AuthorizeNet(AuthorizeNet.GatewayTypes.AIM);
+					SetProperties(authorizeNet, args);
+					Console.WriteLine("SubmitTransaction: " + authorizeNet.SubmitTransaction());
+					Console.WriteLine("ResponseCode: " + authorizeNet.ResponseCode);
+					Console.WriteLine("ResponseCodeText: " + authorizeNet.ResponseCodeText);
+					Console.WriteLine("ResponseReasonText: " + authorizeNet.ResponseReasonText);
+					Console.WriteLine("AVSResponseText: " + authorizeNet.AVSResponseText);
+					Console.WriteLine("ResponseCardCodeText: " + authorizeNet.ResponseCardCodeText);
+					Console.WriteLine("ResponseCAVVCodeText: " + authorizeNet.ResponseCAVVCodeText);
+					Console.WriteLine("TransactionId: " + authorizeNet.TransactionId);
+					Console.WriteLine("IsHashValid: " + authorizeNet.IsHashValid);
+					Console.WriteLine("IsTransactionApproved: " + authorizeNet.IsTransactionApproved);
 				} else if(args.Length == 4 && args[0] == "relay") {
 					// The request that the gateway posts to the merchant's relay page
 					HttpRequest request = new HttpRequest("", "http://localhost/relay.aspx", args[1]);
@@ -19,7 +32,7 @@ namespace Pelmero.Ecommerce.Example {
 					reader.LoginID = args[3];
 					Console.Write(reader.ToString());
 				} else {
-					Console.WriteLine("Usage: Pelmero.Ecommerce.Example.exe sim Name=Value ...");
+					Console.WriteLine("Usage: Pelmero.Ecommerce.Example.exe sim|aim Name=Value ...");
 					Console.WriteLine("       Pelmero.Ecommerce.Example.exe relay QUERY HASHKEY LOGINID");
 					return 1;
 				}

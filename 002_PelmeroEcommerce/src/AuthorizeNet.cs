@@ -7,6 +7,7 @@ using System.Security.Cryptography;
 using System.Web;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Configuration;
 
 
 namespace Pelmero.Ecommerce {
@@ -634,6 +635,8 @@ namespace Pelmero.Ecommerce {
 			this._method	   = TransMethod.CC;
 			this._version	   = "3.1";
 			this._gateway	   = "https://secure.authorize.net/gateway/transact.dll";
+			if(!String.IsNullOrEmpty(ConfigurationManager.AppSettings["AuthorizeNetGateway"]))
+				this._gateway  = ConfigurationManager.AppSettings["AuthorizeNetGateway"];
 			this._test		   = false;
 
 			//Shared Response Fields
@@ -1374,7 +1377,7 @@ namespace Pelmero.Ecommerce {
 
 				// Check the Driver License Data of Birth
 				try {
-					DateTime driverLicenseDob = Convert.ToDateTime(this.DriverLicenseDob);
+					DateTime driverLicenseDob = this.DriverLicenseDob.Length > 0 ? Convert.ToDateTime(this.DriverLicenseDob) : DateTime.MinValue;
 				} catch {
 					if(this.throwExceptionOnValidation == false)
 						return false;

@@ -69,19 +69,28 @@ namespace Pelmero.Ecommerce.Tests {
 			Assert.False(set.ContainsKey("x_Color_Background"));
 		}
 
+		// Under Mono, System.Web puts its own configuration system in place in the AppDomain that makes an HttpRequest,
+		// which hides the test project's App.config from the tests after it; so the relay is read in a domain of its own.
+		public class RelayPage : MarshalByRefObject {
+			public string Read(string query, string hashKey, string loginId) {
+				AuthorizeNet.SimResponseReader reader = new AuthorizeNet.SimResponseReader(new HttpRequest("", "http://localhost/relay.aspx", query));
+				reader.HashKey = hashKey;
+				reader.LoginID = loginId;
+				return reader.IsHashValid + " " + reader.AvsCodeText + " " + reader.InvoiceNumber.Length;
+			}
+		}
+
 		[Fact]
 		public void RelayResponseHashAndAvsText() {
-			string hash = Hex(MD5.Create().ComputeHash(Encoding.ASCII.GetBytes("SECRETdemo7712.50")));
-			HttpRequest request = new HttpRequest("", "http://localhost/relay.aspx", "x_response_code=1&x_trans_id=77&x_amount=12.50&x_avs_code=y&x_MD5_Hash=" + hash.ToLower());
-			AuthorizeNet.SimResponseReader reader = new AuthorizeNet.SimResponseReader(request);
-			reader.HashKey = "SECRET";
-			reader.LoginID = "demo";
-			Assert.True(reader.IsHashValid);
-			Assert.Equal("Address (street) and 5 digit Zip match.", reader.AvsCodeText);
-			Assert.Equal("", reader.InvoiceNumber);
-
-			reader.HashKey = "OTHER";
-			Assert.False(reader.IsHashValid);
+			string query = "x_response_code=1&x_trans_id=77&x_amount=12.50&x_avs_code=y&x_MD5_Hash=" + Hex(MD5.Create().ComputeHash(Encoding.ASCII.GetBytes("SECRETdemo7712.50"))).ToLower();
+			AppDomain domain = AppDomain.CreateDomain("relay", null, AppDomain.CurrentDomain.SetupInformation);
+			try {
+				RelayPage page = (RelayPage)domain.CreateInstanceAndUnwrap(typeof(RelayPage).Assembly.FullName, typeof(RelayPage).FullName);
+				Assert.Equal("True Address (street) and 5 digit Zip match. 0", page.Read(query, "SECRET", "demo"));
+				Assert.Equal("False Address (street) and 5 digit Zip match. 0", page.Read(query, "OTHER", "demo"));
+			} finally {
+				AppDomain.Unload(domain);
+			}
 		}
 	}
 }
