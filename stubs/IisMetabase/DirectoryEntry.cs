@@ -11,7 +11,7 @@ namespace System.DirectoryServices
 	/// metabase.xml in the working folder: each node an element named by its schema class, with a Name attribute and
 	/// its properties as attributes.
 	/// </summary>
-	public class DirectoryEntry
+	public class DirectoryEntry : IDisposable
 	{
 		private string _path;
 		private XmlElement _node;
@@ -58,6 +58,11 @@ namespace System.DirectoryServices
 					throw new COMException("Unknown name: " + methodName);
 			}
 			return null;
+		}
+
+		// A node of the file holds no handle to release.
+		public void Dispose()
+		{
 		}
 
 		public void CommitChanges()

@@ -35,9 +35,10 @@ namespace IISManager
 					}
 				}
 			}
-			catch
+			catch(Exception e)
 			{
-
+				Console.Error.WriteLine(e.Message);
+				Environment.ExitCode = 1;
 			}
 		}
 	}

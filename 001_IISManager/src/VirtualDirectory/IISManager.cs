@@ -38,10 +38,11 @@ namespace VirtualDirectory
 			// Every virtual directory is added under the site's Root node, which must already
 			// exist.
 			DirectoryEntry directoryEntry = _iisServer.Children.Find("Root", VirDirSchemaName);
+			DirectoryEntry tempVDir = null;
 
 			try
 			{
-				DirectoryEntry tempVDir = directoryEntry.Children.Add(nameDirectory, VirDirSchemaName);
+				tempVDir = directoryEntry.Children.Add(nameDirectory, VirDirSchemaName);
 				tempVDir.Properties["AccessRead"][0] = true;
 				tempVDir.Properties["Path"][0] = realPath;
 				tempVDir.Properties["AppFriendlyName"][0] = nameDirectory;
@@ -60,15 +61,22 @@ namespace VirtualDirectory
 				throw new Exception(
 					"Virtual Directory " + nameDirectory + " Already Exists", e);
 			}
+			finally
+			{
+				if (tempVDir != null)
+					tempVDir.Dispose();
+				directoryEntry.Dispose();
+			}
 		}
 
 		public void RemoveVirtualDirectory(string nameDirectory)
 		{
 			DirectoryEntry directoryEntry = _iisServer.Children.Find("Root", VirDirSchemaName);
+			DirectoryEntry tempVDir = null;
 
 			try
 			{
-				DirectoryEntry tempVDir = directoryEntry.Children.Find(nameDirectory, VirDirSchemaName);
+				tempVDir = directoryEntry.Children.Find(nameDirectory, VirDirSchemaName);
 				if (tempVDir != null)
 				{
 					// Unload and remove the application before deleting the metabase node itself.
@@ -84,6 +92,12 @@ namespace VirtualDirectory
 			{
 				throw new Exception(
 					"Virtual Directory " + nameDirectory + " cannot be removed", e);
+			}
+			finally
+			{
+				if (tempVDir != null)
+					tempVDir.Dispose();
+				directoryEntry.Dispose();
 			}
 		}
 

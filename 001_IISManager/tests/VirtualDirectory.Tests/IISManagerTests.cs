@@ -19,6 +19,7 @@ namespace VirtualDirectory.Tests
 		{
 			Environment.SetEnvironmentVariable("IIS_METABASE", null);
 			File.Delete(_metabase);
+			Environment.ExitCode = 0;
 		}
 
 		private static void Main(params string[] args)
@@ -65,6 +66,21 @@ namespace VirtualDirectory.Tests
 
 			XmlElement shop = (XmlElement)Root().SelectSingleNode("IIsWebVirtualDir[@Name='shop']");
 			Assert.Equal("/srv/www/shop", shop.GetAttribute("Path"));
+
+			// Main tells of the failure and exits with 1.
+			TextWriter standardError = Console.Error;
+			StringWriter error = new StringWriter();
+			Console.SetError(error);
+			try
+			{
+				Main("-r", "blog");
+			}
+			finally
+			{
+				Console.SetError(standardError);
+			}
+			Assert.Equal("Virtual Directory blog cannot be removed", error.ToString().Trim());
+			Assert.Equal(1, Environment.ExitCode);
 		}
 	}
 }
