@@ -750,28 +750,28 @@ namespace Pelmero.Ecommerce {
 			try {
 				url.Append(this._gateway + "?");
 				url.Append("x_Version=" + this._version);
-				url.Append("&x_Receipt_Link_Text=" + this._receiptLinkText);
-				url.Append("&x_Receipt_Link_URL=" + this._receiptLinkUrl);
+				url.Append("&x_Receipt_Link_Text=" + WebUtility.UrlEncode(this._receiptLinkText));
+				url.Append("&x_Receipt_Link_URL=" + WebUtility.UrlEncode(this._receiptLinkUrl));
 				if(this.HeaderHtml != "")
-					url.Append("&x_Header_HTML_Payment_Form=" + this.HeaderHtml);
-				url.Append("&x_Footer_HTML_Payment_Form=" + this.FooterHtml);
+					url.Append("&x_Header_HTML_Payment_Form=" + WebUtility.UrlEncode(this.HeaderHtml));
+				url.Append("&x_Footer_HTML_Payment_Form=" + WebUtility.UrlEncode(this.FooterHtml));
 				if(this.HeaderHtmlReceipt != "")
-					url.Append("&x_Header_HTML_Receipt=" + this.HeaderHtmlReceipt);
+					url.Append("&x_Header_HTML_Receipt=" + WebUtility.UrlEncode(this.HeaderHtmlReceipt));
 				if(this.FooterHtmlReceipt != "")
-					url.Append("&x_Footer_HTML_Receipt=" + this.FooterHtmlReceipt);
+					url.Append("&x_Footer_HTML_Receipt=" + WebUtility.UrlEncode(this.FooterHtmlReceipt));
 				if(this.LogoUrl != "")
-					url.Append("&x_Logo_URL=" + this.LogoUrl);
+					url.Append("&x_Logo_URL=" + WebUtility.UrlEncode(this.LogoUrl));
 				if(this.BackgroundUrl != "")
-					url.Append("&x_Background_URL=" + this.BackgroundUrl);
-				url.Append("&x_Login=" + this._login);
-				url.Append("&x_Amount=" + this._amount);
-				url.Append("&x_Cust_ID=" + this._customerID);
-				url.Append("&x_Customer_IP=" + this._customerIP);
-				url.Append("&x_Invoice_Num=" + this._invoice);
-				url.Append("&x_Description=" + this._description);
-				url.Append("&x_FirstName=" + this._billFirstName);
-				url.Append("&x_LastName=" + this._billLastName);
-				url.Append("&x_po_num=" + this.PONumber);
+					url.Append("&x_Background_URL=" + WebUtility.UrlEncode(this.BackgroundUrl));
+				url.Append("&x_Login=" + WebUtility.UrlEncode(this._login));
+				url.Append("&x_Amount=" + WebUtility.UrlEncode(this._amount));
+				url.Append("&x_Cust_ID=" + WebUtility.UrlEncode(this._customerID));
+				url.Append("&x_Customer_IP=" + WebUtility.UrlEncode(this._customerIP));
+				url.Append("&x_Invoice_Num=" + WebUtility.UrlEncode(this._invoice));
+				url.Append("&x_Description=" + WebUtility.UrlEncode(this._description));
+				url.Append("&x_FirstName=" + WebUtility.UrlEncode(this._billFirstName));
+				url.Append("&x_LastName=" + WebUtility.UrlEncode(this._billLastName));
+				url.Append("&x_po_num=" + WebUtility.UrlEncode(this.PONumber));
 
 				switch(this._receiptMethod) {
 					case ReceiptLinkMethods.GET:
@@ -788,17 +788,17 @@ namespace Pelmero.Ecommerce {
 				// Send the background color
 				if (ColorBackground != Color.Empty) {
 					string strColor = "#" + ColorBackground.R.ToString("X2") + ColorBackground.G.ToString("X2") + ColorBackground.B.ToString("X2");
-					url.Append("&x_Color_Background=" + strColor);
+					url.Append("&x_Color_Background=" + WebUtility.UrlEncode(strColor));
 				}
 				if (ColorLink != Color.Empty)
-					url.Append("&x_Color_Link=#" + ColorLink.R.ToString("X2") + ColorLink.G.ToString("X2") + ColorLink.B.ToString("X2"));
+					url.Append("&x_Color_Link=" + WebUtility.UrlEncode("#" + ColorLink.R.ToString("X2") + ColorLink.G.ToString("X2") + ColorLink.B.ToString("X2")));
 				if (ColorText != Color.Empty)
-					url.Append("&x_Color_Text=#" + ColorText.R.ToString("X2") + ColorText.G.ToString("X2") + ColorText.B.ToString("X2"));
+					url.Append("&x_Color_Text=" + WebUtility.UrlEncode("#" + ColorText.R.ToString("X2") + ColorText.G.ToString("X2") + ColorText.B.ToString("X2")));
 				if (this._currencyCode != null && this._currencyCode != "")
-					url.Append("&x_Currency_Code=" + this._currencyCode);
+					url.Append("&x_Currency_Code=" + WebUtility.UrlEncode(this._currencyCode));
 
 				// Calculate and Send Fingerprint Hash
-				url.Append("&x_FP_Sequence=" + this._sequence);
+				url.Append("&x_FP_Sequence=" + WebUtility.UrlEncode(this._sequence));
 																
 				HMACMD5 h = null;
 				ASCIIEncoding x = new ASCIIEncoding();
@@ -852,7 +852,7 @@ namespace Pelmero.Ecommerce {
 
 
 		/// <summary>
-		/// Builds the AIM request url that SubmitTransaction sends to the gateway.
+		/// Builds the AIM request: the gateway's url and, after its "?", the url-encoded fields that SubmitTransaction posts to it.
 		/// </summary>
 		private string BuildAIMUrl() {
 			StringBuilder url = new StringBuilder();
@@ -864,33 +864,33 @@ namespace Pelmero.Ecommerce {
 				url.Append("&x_delim_data=true");
 				url.Append("&x_delim_char=,");									
 				if(this.encapsulateCharacter != null && this.encapsulateCharacter.Length > 0)
-					url.Append("&x_encap_char=" + this.encapsulateCharacter.Substring(0,1));
+					url.Append("&x_encap_char=" + WebUtility.UrlEncode(this.encapsulateCharacter.Substring(0,1)));
 				if(this.encapsulateCharacter == null)
 					url.Append("&x_encap_char=");
 				url.Append("&x_relay_response=" + "false");
 				
-				url.Append("&x_login=" + this._login);
-				url.Append("&x_tran_key=" + this._tranKey);
-				url.Append("&x_amount=" + this._amount);
+				url.Append("&x_login=" + WebUtility.UrlEncode(this._login));
+				url.Append("&x_tran_key=" + WebUtility.UrlEncode(this._tranKey));
+				url.Append("&x_amount=" + WebUtility.UrlEncode(this._amount));
 				
 				if(this._method == TransMethod.CC) {
 					url.Append("&x_method=CC");  // credit card transaction
-					url.Append("&x_card_num=" + this._cardNumber);
-					url.Append("&x_exp_date=" + this._expDate);
+					url.Append("&x_card_num=" + WebUtility.UrlEncode(this._cardNumber));
+					url.Append("&x_exp_date=" + WebUtility.UrlEncode(this._expDate));
 					if(this._cardCode.Length > 0)
-						url.Append("&x_card_code=" + this._cardCode);
+						url.Append("&x_card_code=" + WebUtility.UrlEncode(this._cardCode));
 				} else {
 					url.Append("&x_method=ECHECK");  // ECheck transaction
-					url.Append("&x_bank_aba_code=" + this._bankABACode); 
-					url.Append("&x_bank_acct_num=" + this._bankAccNum);
+					url.Append("&x_bank_aba_code=" + WebUtility.UrlEncode(this._bankABACode)); 
+					url.Append("&x_bank_acct_num=" + WebUtility.UrlEncode(this._bankAccNum));
 
 					if(this._bankAccType == BankAccType.CHECKING)
 						url.Append("&x_bank_acct_type=CHECKING");
 					else
 						url.Append("&x_bank_acct_type=SAVINGS");
 
-					url.Append("&x_bank_name=" + this._bankName);
-					url.Append("&x_bank_acct_name=" + this._bankAccountName);
+					url.Append("&x_bank_name=" + WebUtility.UrlEncode(this._bankName));
+					url.Append("&x_bank_acct_name=" + WebUtility.UrlEncode(this._bankAccountName));
 					url.Append("&x_echeck_type=" + this.eCheckType + "");
 				}
 
@@ -918,67 +918,65 @@ namespace Pelmero.Ecommerce {
 				
 				try { url.Append("&x_test_request=" + (this._test.ToString())); } catch {}
 				
-				url.Append("&x_first_name=" + this._billFirstName);
-				url.Append("&x_last_name=" + this._billLastName);
-				url.Append("&x_company=" + this._billCompany);
-				url.Append("&x_address=" + this._billAddress);
-				url.Append("&x_city=" + this._billCity);
-				try { if(this._billState.Length > 0) url.Append("&x_state=" + this._billState); } catch {}
-				url.Append("&x_zip=" + this._billZip);
-				try { if(this._billCountry.Length > 0) url.Append("&x_country=" + this._billCountry); } catch {}
-				url.Append("&x_phone=" + this._billPhone);
-				url.Append("&x_fax=" + this._billFax);
+				url.Append("&x_first_name=" + WebUtility.UrlEncode(this._billFirstName));
+				url.Append("&x_last_name=" + WebUtility.UrlEncode(this._billLastName));
+				url.Append("&x_company=" + WebUtility.UrlEncode(this._billCompany));
+				url.Append("&x_address=" + WebUtility.UrlEncode(this._billAddress));
+				url.Append("&x_city=" + WebUtility.UrlEncode(this._billCity));
+				try { if(this._billState.Length > 0) url.Append("&x_state=" + WebUtility.UrlEncode(this._billState)); } catch {}
+				url.Append("&x_zip=" + WebUtility.UrlEncode(this._billZip));
+				try { if(this._billCountry.Length > 0) url.Append("&x_country=" + WebUtility.UrlEncode(this._billCountry)); } catch {}
+				url.Append("&x_phone=" + WebUtility.UrlEncode(this._billPhone));
+				url.Append("&x_fax=" + WebUtility.UrlEncode(this._billFax));
 
-				url.Append("&x_cust_id=" + this._customerID);
+				url.Append("&x_cust_id=" + WebUtility.UrlEncode(this._customerID));
 				if(this._customerIP.Length > 0) 
-					url.Append("&x_customer_ip=" + this._customerIP);
+					url.Append("&x_customer_ip=" + WebUtility.UrlEncode(this._customerIP));
 				if(this._customerTaxId.Length > 0)
-					url.Append("&x_customer_tax_id=" + this._customerTaxId);
+					url.Append("&x_customer_tax_id=" + WebUtility.UrlEncode(this._customerTaxId));
 
-				url.Append("&x_email=" + this._customerEmail);
+				url.Append("&x_email=" + WebUtility.UrlEncode(this._customerEmail));
 				url.Append("&x_email_customer=" + this._emailCustomer.ToString());
-				url.Append("&x_merchant_email=" + this._merchantEmail);
+				url.Append("&x_merchant_email=" + WebUtility.UrlEncode(this._merchantEmail));
 
 				if(this._invoice.Length > 0)
-					url.Append("&x_invoice_num=" + this._invoice);
+					url.Append("&x_invoice_num=" + WebUtility.UrlEncode(this._invoice));
 				if(this._poNumber.Length > 0)
-					url.Append("&x_po_num=" + this._poNumber);
+					url.Append("&x_po_num=" + WebUtility.UrlEncode(this._poNumber));
 				if(this._tax.Length > 0)
-					url.Append("&x_tax=" + this._tax);
+					url.Append("&x_tax=" + WebUtility.UrlEncode(this._tax));
 				if(this._description.Length > 0)
-					url.Append("&x_description=" + this._description);
+					url.Append("&x_description=" + WebUtility.UrlEncode(this._description));
 				if(this._taxExempt == true)
 					url.Append("&x_tax_exempt=" + this._taxExempt.ToString());
 				if(this._freight.Length > 0)
-					url.Append("&x_freight=" + this._freight);
+					url.Append("&x_freight=" + WebUtility.UrlEncode(this._freight));
 				if(this._duty.Length > 0)
-					url.Append("&x_duty=" + this._duty);
+					url.Append("&x_duty=" + WebUtility.UrlEncode(this._duty));
 				if(this._currencyCode.Length > 0)
-					url.Append("&x_currency_code=" + this._currencyCode);
+					url.Append("&x_currency_code=" + WebUtility.UrlEncode(this._currencyCode));
 								
-				url.Append("&x_ship_to_first_name=" + this._shipFirstName);
-				url.Append("&x_ship_to_last_name=" + this._shipLastName);
-				url.Append("&x_ship_to_company=" + this._shipCompany);
-				url.Append("&x_ship_to_address=" + this._shipAddress);
-				url.Append("&x_ship_to_city=" + this._shipCity);
-				try { if(this._shipState.Length > 0) url.Append("&x_ship_to_state=" + this._shipState); } catch {}
-				url.Append("&x_ship_to_zip=" + this._shipZip);
-				try { if(this._shipCountry.Length > 0) url.Append("&x_ship_to_country=" + this._shipCountry); }catch {}
-				
-				try { url.Append("&x_currency_code=" + this._currencyCode); } catch {}
+				url.Append("&x_ship_to_first_name=" + WebUtility.UrlEncode(this._shipFirstName));
+				url.Append("&x_ship_to_last_name=" + WebUtility.UrlEncode(this._shipLastName));
+				url.Append("&x_ship_to_company=" + WebUtility.UrlEncode(this._shipCompany));
+				url.Append("&x_ship_to_address=" + WebUtility.UrlEncode(this._shipAddress));
+				url.Append("&x_ship_to_city=" + WebUtility.UrlEncode(this._shipCity));
+				try { if(this._shipState.Length > 0) url.Append("&x_ship_to_state=" + WebUtility.UrlEncode(this._shipState)); } catch {}
+				url.Append("&x_ship_to_zip=" + WebUtility.UrlEncode(this._shipZip));
+				try { if(this._shipCountry.Length > 0) url.Append("&x_ship_to_country=" + WebUtility.UrlEncode(this._shipCountry)); }catch {}
 				
 				try { if(this._recurring == true) url.Append("&x_recurring_billing=YES"); else url.Append("&x_recurring_billing=NO"); } catch { url.Append("&x_recurring_billing=NO"); }
 				
-				try { if(this._transactionId.Length > 0) url.Append("&x_trans_id=" + this._transactionId); } catch {}
-				try { if(this._authCode.Length > 0) url.Append("&x_auth_code=" + this._authCode); } catch {}
+				try { if(this._transactionId.Length > 0) url.Append("&x_trans_id=" + WebUtility.UrlEncode(this._transactionId)); } catch {}
+				try { if(this._authCode.Length > 0) url.Append("&x_auth_code=" + WebUtility.UrlEncode(this._authCode)); } catch {}
 
 				if(this.wellsFargo == true) {
 					if(_driversLicenseNumber.Length > 0)
-						url.Append("&x_drivers_license_num=" + this._driversLicenseNumber);
+						url.Append("&x_drivers_license_num=" + WebUtility.UrlEncode(this._driversLicenseNumber));
 					if(_driverLicenseState.Length > 0)
-						url.Append("&x_drivers_license_state=" + this._driverLicenseState);
+						url.Append("&x_drivers_license_state=" + WebUtility.UrlEncode(this._driverLicenseState));
 					if(_driverLicenseDob.Length > 0)
-						url.Append("&x_drivers_license_dob=" + this._driverLicenseDob);
+						url.Append("&x_drivers_license_dob=" + WebUtility.UrlEncode(this._driverLicenseDob));
 					
 					if(this._organizationType == OrganizationTypes.Business)
 						url.Append("&x_customer_organization_type=B");
@@ -987,11 +985,11 @@ namespace Pelmero.Ecommerce {
 				}
 
 				if(this.AuthenticationIndicator.Length > 0)
-					url.Append("&x_authentication_indicator=" + this._authenticationIndicator);
+					url.Append("&x_authentication_indicator=" + WebUtility.UrlEncode(this._authenticationIndicator));
 				if(this.CardHolderAuthenticationValue.Length > 0)
-					url.Append("&x_cardholder_authentication_value=" + this.CardHolderAuthenticationValue);
-			} catch {
-				throw new Exception(url.ToString());
+					url.Append("&x_cardholder_authentication_value=" + WebUtility.UrlEncode(this.CardHolderAuthenticationValue));
+			} catch(Exception e) {
+				throw new Exception("The AIM request could not be built.", e);
 			}
 
 			return url.ToString();
@@ -999,6 +997,10 @@ namespace Pelmero.Ecommerce {
 
 		private void ReadStream() {
 			string[] response = _rawData.Split(new char[] { ',' });
+			// With an encapsulation character each field comes wrapped in it, so split between the wrapped fields
+			string data = _rawData.Trim();
+			if(this.encapsulateCharacter != null && this.encapsulateCharacter.Length > 0 && data.Length > 1)
+				response = data.Substring(1, data.Length - 2).Split(new string[] { this.encapsulateCharacter.Substring(0,1) + "," + this.encapsulateCharacter.Substring(0,1) }, StringSplitOptions.None);
 			
 			// get the response code
 			try {
@@ -1109,23 +1111,29 @@ namespace Pelmero.Ecommerce {
 			string url = "";
 
 			//Perform Validation
-			this.ValidateData();
+			if(this.ValidateData() == false)
+				return false;
 
 			if(this._gatewayType == GatewayTypes.AIM) {
 				// Build URL - used to talk with Authorize.Net
 				url = this.BuildAIMUrl();
 
 				url = url.Replace("#","");
-				// Create request - what we send the request to
-				request = (HttpWebRequest)WebRequest.Create(url);
+				// Create request - what we send the request to; the fields are posted, not put in the url
+				request = (HttpWebRequest)WebRequest.Create(url.Substring(0, url.IndexOf('?')));
+				request.Method = "POST";
+				request.ContentType = "application/x-www-form-urlencoded";
 			} else {
 				throw new ApplicationException("The SubmitTransaction method only works with the AIM method!");
 			}
 			
 			request.Timeout = 600000;
 			
-			// Retrieve the response - where we get our results
+			// Post the fields and retrieve the response - where we get our results
 			try {
+				byte[] fields = Encoding.ASCII.GetBytes(url.Substring(url.IndexOf('?') + 1));
+				using(Stream streamRequest = request.GetRequestStream())
+					streamRequest.Write(fields, 0, fields.Length);
 				response = (HttpWebResponse)request.GetResponse();
 				// Read in the response - what we got back from authorize.net gateway
 				streamResponse = response.GetResponseStream();
@@ -1145,6 +1153,7 @@ namespace Pelmero.Ecommerce {
 				response.Close();
 			} catch (Exception ex) {				
 				this._error = ex.Message;
+				response.Close();
 				return 	false;
 			}
 	

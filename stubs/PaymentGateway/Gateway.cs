@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Specialized;
 using System.Globalization;
+using System.IO;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -10,8 +11,8 @@ using System.Threading;
 namespace PaymentGateway
 {
 	/// <summary>
-	/// Answers each GET of http://127.0.0.1:PORT/gateway/transact.dll with one line of 40 comma-separated fields,
-	/// computed from the request's query, filling only those that AuthorizeNet reads.
+	/// Answers each POST of url-encoded fields to http://127.0.0.1:PORT/gateway/transact.dll with one line of 40
+	/// comma-separated fields, each wrapped in x_encap_char when one is sent, filling only those that AuthorizeNet reads.
 	/// Usage: PaymentGateway.exe PORT MD5VALUE
 	/// </summary>
 	public class Gateway
@@ -62,13 +63,27 @@ namespace PaymentGateway
 					return; // stopped
 				}
 				byte[] body = new byte[0];
-				if (context.Request.HttpMethod == "GET" && context.Request.Url.AbsolutePath == "/gateway/transact.dll")
-					body = Encoding.ASCII.GetBytes(Answer(context.Request.QueryString));
+				if (context.Request.HttpMethod == "POST" && context.Request.Url.AbsolutePath == "/gateway/transact.dll")
+					body = Encoding.ASCII.GetBytes(Answer(Fields(new StreamReader(context.Request.InputStream).ReadToEnd())));
 				else
 					context.Response.StatusCode = 404;
 				context.Response.OutputStream.Write(body, 0, body.Length);
 				context.Response.Close();
 			}
+		}
+
+		// The url-encoded fields of a posted form; System.Web's parser isn't used, as under Mono it takes over the
+		// configuration of the AppDomain that the tests run the stand-in in.
+		private static NameValueCollection Fields(string form)
+		{
+			NameValueCollection fields = new NameValueCollection();
+			foreach (string pair in form.Split('&'))
+			{
+				int equals = pair.IndexOf('=');
+				if (equals > 0)
+					fields.Add(WebUtility.UrlDecode(pair.Substring(0, equals)), WebUtility.UrlDecode(pair.Substring(equals + 1)));
+			}
+			return fields;
 		}
 
 		private static bool Sent(NameValueCollection query, string name)
@@ -110,7 +125,8 @@ namespace PaymentGateway
 			fields[6] = transactionId;
 			fields[37] = hash;
 			fields[38] = Sent(query, "x_card_code") ? "P" : "";
-			return String.Join(",", fields);
+			string encap = query["x_encap_char"] ?? "";
+			return encap + String.Join(encap + "," + encap, fields) + encap;
 		}
 	}
 }

@@ -75,5 +75,30 @@ namespace Pelmero.Ecommerce.Tests {
 			Assert.True(authorizeNet.IsHashValid);
 			Assert.True(authorizeNet.IsTransactionDeclined);
 		}
+
+		[Fact]
+		public void EncapsulatedAnswerIsReadFieldByField() {
+			AuthorizeNet authorizeNet = CardTransaction();
+			authorizeNet.EncapsulateCharacter = "\"";
+			Assert.False(authorizeNet.SubmitTransaction());
+			Assert.Equal(2, authorizeNet.ResponseCode);
+			Assert.Equal("This transaction has been declined.", authorizeNet.ResponseReasonText);
+			Assert.True(authorizeNet.IsHashValid);
+		}
+
+		[Fact]
+		public void TransactionsThatCannotBeSentFailWithoutTheCardInTheMessage() {
+			AuthorizeNet authorizeNet = CardTransaction();
+			authorizeNet.BillCity = "";
+			authorizeNet.ThrowExceptionOnValidation = false;
+			Assert.False(authorizeNet.SubmitTransaction());
+			Assert.Equal(0, authorizeNet.ResponseCode);
+
+			authorizeNet = CardTransaction();
+			authorizeNet.CustomerIP = null;
+			Exception e = Assert.Throws<Exception>(() => authorizeNet.SubmitTransaction());
+			Assert.DoesNotContain("4111111111111111", e.Message);
+			Assert.IsType<NullReferenceException>(e.InnerException);
+		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web;
@@ -8,11 +9,12 @@ using Xunit;
 
 namespace Pelmero.Ecommerce.Tests {
 	public class SimTests {
+		// The fields of the url's query as a browser that follows it sends them
 		static Dictionary<string, string> Query(string url) {
 			Dictionary<string, string> fields = new Dictionary<string, string>();
-			foreach(string pair in url.Substring(url.IndexOf('?') + 1).Split('&')) {
+			foreach(string pair in new Uri(url).Query.Substring(1).Split('&')) {
 				int equals = pair.IndexOf('=');
-				fields[pair.Substring(0, equals)] = pair.Substring(equals + 1);
+				fields[pair.Substring(0, equals)] = WebUtility.UrlDecode(pair.Substring(equals + 1));
 			}
 			return fields;
 		}
@@ -32,8 +34,10 @@ namespace Pelmero.Ecommerce.Tests {
 			authorizeNet.Amount = "12.50";
 			authorizeNet.Sequence = "42";
 			authorizeNet.CurrencyCode = "USD";
+			authorizeNet.Description = "Shirts & ties";
 
 			Dictionary<string, string> fields = Query(authorizeNet.BuildSIMUrl());
+			Assert.Equal("Shirts & ties", fields["x_Description"]);
 
 			long timestamp = long.Parse(fields["x_FP_Timestamp"]);
 			long now = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
