@@ -891,7 +891,7 @@ namespace Pelmero.Ecommerce {
 
 					url.Append("&x_bank_name=" + WebUtility.UrlEncode(this._bankName));
 					url.Append("&x_bank_acct_name=" + WebUtility.UrlEncode(this._bankAccountName));
-					url.Append("&x_echeck_type=" + this.eCheckType + "");
+					url.Append("&x_echeck_type=" + this.eCheckType);
 				}
 
 				// Type of transaction to perform
@@ -1024,8 +1024,7 @@ namespace Pelmero.Ecommerce {
 			try			{this._authCode = response[4];} catch{}
 			try			{this._avsCode = response[5];} catch{}
 			if (this._avsCode != null) {
-				string theCode = this._avsCode;
-				switch(theCode) {
+				switch(this._avsCode) {
 					case "A": this._avsCodeText = "Address (Street) matches, ZIP does not";  break;
 					case "B": this._avsCodeText = "Address information not provided for AVS check";  break;
 					case "E": this._avsCodeText = "AVS error";  break;
@@ -1051,9 +1050,8 @@ namespace Pelmero.Ecommerce {
 				// get the CVV response
 				try {
 					this._responseCardCode = response[38];
-					string val = this._responseCardCode;
 					if (this._responseCardCode != null) {
-						switch(val) {
+						switch(this._responseCardCode) {
 							case "M": this._responseCardCodeText = "Match";  break;
 							case "N": this._responseCardCodeText = "No Match";  break;
 							case "P": this._responseCardCodeText = "Not Processed";  break;
