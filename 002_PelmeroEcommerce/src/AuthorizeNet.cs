@@ -787,13 +787,13 @@ namespace Pelmero.Ecommerce {
 
 				// Send the background color
 				if (ColorBackground != Color.Empty) {
-					string strColor = "#" + ColorBackground.R.ToString("X2") + ColorBackground.G.ToString("X2") + ColorBackground.B.ToString("X2");
+					string strColor = HtmlColor(ColorBackground);
 					url.Append("&x_Color_Background=" + WebUtility.UrlEncode(strColor));
 				}
 				if (ColorLink != Color.Empty)
-					url.Append("&x_Color_Link=" + WebUtility.UrlEncode("#" + ColorLink.R.ToString("X2") + ColorLink.G.ToString("X2") + ColorLink.B.ToString("X2")));
+					url.Append("&x_Color_Link=" + WebUtility.UrlEncode(HtmlColor(ColorLink)));
 				if (ColorText != Color.Empty)
-					url.Append("&x_Color_Text=" + WebUtility.UrlEncode("#" + ColorText.R.ToString("X2") + ColorText.G.ToString("X2") + ColorText.B.ToString("X2")));
+					url.Append("&x_Color_Text=" + WebUtility.UrlEncode(HtmlColor(ColorText)));
 				if (this._currencyCode != null && this._currencyCode != "")
 					url.Append("&x_Currency_Code=" + WebUtility.UrlEncode(this._currencyCode));
 
@@ -849,6 +849,11 @@ namespace Pelmero.Ecommerce {
 
 			return url.ToString();
 		} // BuildSIMUrl
+
+		// The colour as the payment form takes it, such as #000080
+		private static string HtmlColor(Color color) {
+			return "#" + color.R.ToString("X2") + color.G.ToString("X2") + color.B.ToString("X2");
+		}
 
 
 		/// <summary>
